@@ -131,7 +131,7 @@ public class AesthetixDeviceScanner : DeviceScanner
 
         // We need to wait for up to 5 seconds to give the duino communications time to notice the device,
         // before we potentially return other data.
-        AsyncHelper.RunAndForget(WaitForDevice());
+        AsyncHelper.RunAndForget(Task.Run(WaitForDevice));
 
         // We cannot know whether a device is connected at this moment, so we pretend it always succeed.
         // The actual event will be raised whenever the kernel has finished scanning and will inform us of any device found.

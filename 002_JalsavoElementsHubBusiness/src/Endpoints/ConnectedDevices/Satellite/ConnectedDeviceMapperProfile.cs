@@ -1,0 +1,11 @@
+using AutoMapper;
+
+namespace Jalsavo.ElementsHub.Endpoints.ConnectedDevices.Satellite
+{
+	/// <summary>
+	/// Maps of the endpoint's DTOs; the endpoints are not part of this project, so it holds none.
+	/// </summary>
+	public class ConnectedDeviceMapperProfile : Profile
+	{
+	}
+}
