@@ -54,7 +54,7 @@ public class AesthetixDeviceScannerTests
 		_events.Clear();
 		Assert.True(await _scanner.StartScan(Filter));
 		Assert.True(SpinWait.SpinUntil(() => _events.Contains(lastEvent), 10000));
-		Thread.Sleep(200);
+		await Task.Delay(200);
 		return [.. _events];
 	}
 
