@@ -85,6 +85,9 @@ public class ElementsHubTests(WebApplicationFactory<Program> factory) : IClassFi
 		Assert.Equal([new(5, 6)], (Point[])TypeSerializationHelper.DeserializeByTypeName("System.Windows.Point[]", """["5,6"]"""));
 		Assert.Empty((List<Point>)TypeSerializationHelper.DeserializeByTypeName(list, "null"));
 		Assert.Empty((Point[])TypeSerializationHelper.DeserializeByTypeName("System.Windows.Point[]", "null"));
+		Assert.Equal(new Point(12, 35), TypeSerializationHelper.DeserializeByTypeName("System.Windows.Point", "\"12.25,34.75\""));
+		Assert.Equal([new(2, 4)], (List<Point>)TypeSerializationHelper.DeserializeByTypeName(list, """["1.5,3.5"]"""));
+		Assert.Equal([new(6, 7)], (Point[])TypeSerializationHelper.DeserializeByTypeName("System.Windows.Point[]", """["5.75,7.0"]"""));
 	}
 
 	[Theory]
@@ -138,6 +141,6 @@ public class ElementsHubTests(WebApplicationFactory<Program> factory) : IClassFi
 		var given = new ErrorResponse { HttpStatusCode = 409, ErrorCode = "Conflict", Message = "Taken." };
 
 		Assert.Same(given, new ApiBadRequest("Other", given).Value);
-		Assert.Equal("Resource not found", ErrorResponseHelper.CreateErrorResponse(HttpStatusCode.BadRequest, "E30", null!).Message);
+		Assert.Equal("Resource not found", ErrorResponseHelper.CreateErrorResponse(HttpStatusCode.NotFound, "E30", null!).Message);
 	}
 }

@@ -14,12 +14,12 @@ namespace Jalsavo.ElementsHub.Business.Errors
 			}
 			else
 			{
-				// A null value yields "Resource not found" even when the status is BadRequest.
+				// A null value yields "Resource not found", or "Bad request" when the status is BadRequest.
 				return new ErrorResponse
 				{
 					HttpStatusCode = (int)httpStatusCode,
 					ErrorCode = errorCode,
-					Message = value?.ToString() ?? "Resource not found",
+					Message = value?.ToString() ?? (httpStatusCode == HttpStatusCode.BadRequest ? "Bad request" : "Resource not found"),
 					ExceptionType = null,
 					StackTrace = null,
 					InnerError = null,

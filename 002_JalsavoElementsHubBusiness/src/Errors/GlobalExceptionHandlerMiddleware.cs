@@ -33,7 +33,7 @@ namespace Jalsavo.ElementsHub.Business.Errors
 			try
 			{
 				// Exceptions after the response has started cannot change the status or headers,
-				// so setting them then throws.
+				// so they are thrown on to the server, which aborts the response.
 				await _next(context);
 			}
 			catch (Exception exception)
@@ -41,6 +41,11 @@ namespace Jalsavo.ElementsHub.Business.Errors
 				_logger.LogError(
 					exception,
 					"An unhandled exception occurred while processing the request.");
+
+				if (context.Response.HasStarted)
+				{
+					throw;
+				}
 
 				await HandleExceptionAsync(context, exception);
 			}

@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Globalization;
 
 using AutoMapper;
 
@@ -49,10 +50,10 @@ namespace Jalsavo.ElementsHub.Business.Mapper
 					   serialized =>
 					   {
 						   // Expects "x,y" with optional surrounding quotes, e.g. "\"12,34\""
-						   // becomes Point(12, 34); a missing comma throws IndexOutOfRange and a
-						   // non-number throws FormatException.
+						   // becomes Point(12, 34) and "12.25,34.75" is rounded to Point(12, 35); a missing
+						   // comma throws IndexOutOfRange and a non-number throws FormatException.
 						   var part = serialized.Trim('"').Split(',');
-						   return new Point(Convert.ToInt32(part[0]), Convert.ToInt32(part[1]));
+						   return new Point(Convert.ToInt32(Convert.ToDouble(part[0], CultureInfo.InvariantCulture)), Convert.ToInt32(Convert.ToDouble(part[1], CultureInfo.InvariantCulture)));
 					   });
 
 			TypeSerializationHelper.AddCustomSerializationByTypeName(
@@ -69,7 +70,7 @@ namespace Jalsavo.ElementsHub.Business.Mapper
 					}
 
 					return partPairs.Select(pairString => pairString.Trim('"').Split(','))
-								   .Select(pair => new Point(Convert.ToInt32(pair[0]), Convert.ToInt32(pair[1]))).ToList();
+								   .Select(pair => new Point(Convert.ToInt32(Convert.ToDouble(pair[0], CultureInfo.InvariantCulture)), Convert.ToInt32(Convert.ToDouble(pair[1], CultureInfo.InvariantCulture)))).ToList();
 				});
 
 			TypeSerializationHelper.AddCustomSerializationByTypeName(
@@ -89,7 +90,7 @@ namespace Jalsavo.ElementsHub.Business.Mapper
 					for (var i = 0; i < partPairs.Length; i++)
 					{
 						var pair = partPairs[i].Trim('"').Split(',');
-						pointArray[i] = new Point(Convert.ToInt32(pair[0]), Convert.ToInt32(pair[1]));
+						pointArray[i] = new Point(Convert.ToInt32(Convert.ToDouble(pair[0], CultureInfo.InvariantCulture)), Convert.ToInt32(Convert.ToDouble(pair[1], CultureInfo.InvariantCulture)));
 					}
 
 					return pointArray;
