@@ -12,14 +12,14 @@ namespace Jalsavo.ElementsHub.Business.Entities
 			// filled by AutoMapper's name matching when Device has a property of the same name, so
 			// only members with no matching source name need a new ForMember line here.
 			CreateMap<Device, DeviceV1Dto>()
-				.ForMember(entity => entity.Identifier, member => member.MapFrom(dto => dto.Identifier))
-				.ForMember(entity => entity.DeviceClass, member => member.MapFrom(dto => dto.DeviceClass))
-				.ForMember(entity => entity.SerialNumber, member => member.MapFrom(dto => dto.SerialNumber))
-				.ForMember(entity => entity.SerialNumbers, member => member.MapFrom(dto => dto.SerialNumbers))
-				.ForMember(entity => entity.HardwareVersion, member => member.MapFrom(dto => dto.HardwareVersion))
-				.ForMember(entity => entity.FirmwareVersion, member => member.MapFrom(dto => dto.FirmwareVersion))
-				.ForMember(entity => entity.SoftwareVersion, member => member.MapFrom(dto => dto.SoftwareVersion))
-				.ForMember(entity => entity.ComponentVersions, member => member.MapFrom(dto => dto.ComponentVersions));
+				.ForMember(dto => dto.Identifier, member => member.MapFrom(entity => entity.Identifier))
+				.ForMember(dto => dto.DeviceClass, member => member.MapFrom(entity => entity.DeviceClass))
+				.ForMember(dto => dto.SerialNumber, member => member.MapFrom(entity => entity.SerialNumber))
+				.ForMember(dto => dto.SerialNumbers, member => member.MapFrom(entity => entity.SerialNumbers))
+				.ForMember(dto => dto.HardwareVersion, member => member.MapFrom(entity => entity.HardwareVersion))
+				.ForMember(dto => dto.FirmwareVersion, member => member.MapFrom(entity => entity.FirmwareVersion))
+				.ForMember(dto => dto.SoftwareVersion, member => member.MapFrom(entity => entity.SoftwareVersion))
+				.ForMember(dto => dto.ComponentVersions, member => member.MapFrom(entity => entity.ComponentVersions));
 		}
 	}
 }
