@@ -53,7 +53,7 @@ namespace Jalsavo.ElementsHub.Business.Mapper
 						   // becomes Point(12, 34) and "12.25,34.75" is rounded to Point(12, 35); a missing
 						   // comma throws IndexOutOfRange and a non-number throws FormatException.
 						   var part = serialized.Trim('"').Split(',');
-						   return new Point(Convert.ToInt32(Convert.ToDouble(part[0], CultureInfo.InvariantCulture)), Convert.ToInt32(Convert.ToDouble(part[1], CultureInfo.InvariantCulture)));
+						   return new Point(ReadCoordinate(part[0]), ReadCoordinate(part[1]));
 					   });
 
 			TypeSerializationHelper.AddCustomSerializationByTypeName(
@@ -70,7 +70,7 @@ namespace Jalsavo.ElementsHub.Business.Mapper
 					}
 
 					return partPairs.Select(pairString => pairString.Trim('"').Split(','))
-								   .Select(pair => new Point(Convert.ToInt32(Convert.ToDouble(pair[0], CultureInfo.InvariantCulture)), Convert.ToInt32(Convert.ToDouble(pair[1], CultureInfo.InvariantCulture)))).ToList();
+								   .Select(pair => new Point(ReadCoordinate(pair[0]), ReadCoordinate(pair[1]))).ToList();
 				});
 
 			TypeSerializationHelper.AddCustomSerializationByTypeName(
@@ -90,11 +90,17 @@ namespace Jalsavo.ElementsHub.Business.Mapper
 					for (var i = 0; i < partPairs.Length; i++)
 					{
 						var pair = partPairs[i].Trim('"').Split(',');
-						pointArray[i] = new Point(Convert.ToInt32(Convert.ToDouble(pair[0], CultureInfo.InvariantCulture)), Convert.ToInt32(Convert.ToDouble(pair[1], CultureInfo.InvariantCulture)));
+						pointArray[i] = new Point(ReadCoordinate(pair[0]), ReadCoordinate(pair[1]));
 					}
 
 					return pointArray;
 				});
 		}
+
+		/// <summary>
+		/// Reads one stored coordinate, rounding a fractional one to the int that Point holds.
+		/// </summary>
+		private static int ReadCoordinate(string coordinate) =>
+			Convert.ToInt32(Convert.ToDouble(coordinate, CultureInfo.InvariantCulture));
 	}
 }
